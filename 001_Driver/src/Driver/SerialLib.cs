@@ -62,7 +62,7 @@ public class FoundDevice
             }
         }
 
-        public string ralviVoWhat
+        public string eDAQWhat
         {
             get
             {
@@ -70,7 +70,7 @@ public class FoundDevice
                 if (!String.IsNullOrEmpty(Mfg) && Mfg == "ralviVo")
                 {
                     if (DeviceDesc.StartsWith("ralviVo "))
-                        return DeviceDesc.Substring(5);
+                        return DeviceDesc.Substring("ralviVo ".Length);
                     else
                         return DeviceDesc;
                 }

@@ -26,7 +26,7 @@ namespace DualHVSupply
 	/// </summary>
 	public enum TMState
 	{
-		TMDisconnected, TMOpenCircuit, TMGround
+		TMDisconnected, TMOpenCircuit, TMGround, TMNotReady
 	}
 	
 	/// <summary>
@@ -43,7 +43,7 @@ namespace DualHVSupply
 	/// </summary>
 	public enum HVState
 	{
-		HVDisconnected, HVOpenCircuit, HVGround, HVControlV
+		HVDisconnected, HVOpenCircuit, HVGround, HVControlV, HVNotReady
 	}
 	
 	/// <summary>
@@ -712,7 +712,7 @@ namespace DualHVSupply
 		public static string SettingsFile()
 		{
 			string folderPath = Path.Combine(Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData),
-			                                 "ExampleInstruments\\Sequencer");
+			                                 Path.Combine("ExampleInstruments", "Sequencer"));
 			if (!Directory.Exists(folderPath)) {
 				Directory.CreateDirectory(folderPath);
 			}

@@ -228,7 +228,7 @@ namespace DualHVSupply
         }
         private void bnOK_Click(object sender, System.EventArgs e)
         {
-            TheOptions.SerialPortSelected(cbSerialPort.Text);
+            TheOptions.SerialPortSelected(cbSerialPort.Text.Split(' ')[0]);
             TheOptions.TTL = rbTTL.Checked;
             TheOptions.Lights = cbLights.Checked;
             Close();

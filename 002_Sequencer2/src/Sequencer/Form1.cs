@@ -50,6 +50,11 @@ namespace DualHVSupply
            InitializeComponent();
            this.Icon = DualHVSupply.Properties.Resources.app;
            Controller = new MasterHV(this.serialPort1);
+           if (Type.GetType("Mono.Runtime") != null)
+           {
+               // Mono's SerialPort never raises DataReceived: hand on what arrives, as Windows does from its own thread
+               new Thread(() => { while (true) { if (serialPort1.IsOpen && serialPort1.BytesToRead > 0) serialPort1_DataReceived(serialPort1, null); Thread.Sleep(5); } }) { IsBackground = true }.Start();
+           }
            serialTx.Start();
 
             tblDevices.Controls.Clear();
@@ -76,7 +81,7 @@ namespace DualHVSupply
         void GoSafe()
         {
             Stop();
-            Controller.GoSafe();
+            Controller.GoSafe(true);
         }
 
         delegate void GoSafeDelType();

@@ -796,13 +796,13 @@ namespace DualHVSupply
 
 		//enable or disable voltage box as needed
 		private void cbhv1_SelectedIndexChanged(object sender, System.EventArgs e) {
-			txtvhv1.Enabled = cbhv1.SelectedIndex == (int)HVFunc.HVVoltage-1;
+			txtvhv1.Enabled = cbhv1.SelectedIndex == (int)HVFunc.HVGoControlV-1;
 			if (cbImmediate.Checked) Set();
 		}
 
 		//enable or disable voltage box as needed
 		private void cbhv2_SelectedIndexChanged(object sender, System.EventArgs e) {
-			txtvhv2.Enabled = cbhv2.SelectedIndex == (int)HVFunc.HVVoltage-1;
+			txtvhv2.Enabled = cbhv2.SelectedIndex == (int)HVFunc.HVGoControlV-1;
 			if (cbImmediate.Checked) Set();
 		}
 
@@ -838,10 +838,10 @@ namespace DualHVSupply
 			Who.HV2Do(hf2, v2);
 			Who.TM1Do(tf1);
 			Who.TM2Do(tf2);
-			Who.DODo(cbd1.Checked ? DOFunc.DOHigh : DOFunc.DOLow, 0);
-			Who.DODo(cbd2.Checked ? DOFunc.DOHigh : DOFunc.DOLow, 1);
-			Who.DODo(cbd3.Checked ? DOFunc.DOHigh : DOFunc.DOLow, 2);
-			Who.DODo(cbd4.Checked ? DOFunc.DOHigh : DOFunc.DOLow, 3);
+			Who.DODo(cbd1.Checked ? DOFunc.DOGoHigh : DOFunc.DOGoLow, 0);
+			Who.DODo(cbd2.Checked ? DOFunc.DOGoHigh : DOFunc.DOGoLow, 1);
+			Who.DODo(cbd3.Checked ? DOFunc.DOGoHigh : DOFunc.DOGoLow, 2);
+			Who.DODo(cbd4.Checked ? DOFunc.DOGoHigh : DOFunc.DOGoLow, 3);
 			Who.DoAll();
 		}
 
