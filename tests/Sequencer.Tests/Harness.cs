@@ -55,7 +55,9 @@ namespace DualHVSupply.Tests
 
         public void Click(string menuItem)
         {
-            Get<ToolStripMenuItem>(menuItem).PerformClick();
+            ToolStripMenuItem item = Get<ToolStripMenuItem>(menuItem);
+            Assert.True(WaitFor(() => item.Enabled));
+            item.PerformClick();
             Pump(100);
         }
 
@@ -114,9 +116,9 @@ namespace DualHVSupply.Tests
             return f.Text + ": " + string.Join(" ", AllControls(f).OfType<Label>().Select(l => l.Text));
         }
 
-        public bool Saw(string text)
+        public bool Saw(string text, int ms = 10000)
         {
-            return WaitFor(() => { lock (Dialogs) return Dialogs.Any(d => d.Contains(text)); });
+            return WaitFor(() => { lock (Dialogs) return Dialogs.Any(d => d.Contains(text)); }, ms);
         }
 
         public static void Pump(int ms)
