@@ -85,7 +85,7 @@ namespace DualHVSupply.Tests
                 Assert.True(w.Form.Running);
                 Assert.True(Window.WaitFor(() => w.Grid.Selection.GetSelectionRegion().GetRowsIndex().SequenceEqual(new[] { 2 })));
                 Assert.True(Find<Label>(w.Monitor(0), "txtRunTime").Visible);
-                Assert.True(Window.WaitFor(() => !w.Form.Running));
+                Assert.True(Window.WaitFor(() => !w.Form.Running && box.Received.Count(c => c == "DO") == 2));
 
                 Assert.Equal(new[] { "SET V1 100", "SET O1 APPLYV", "SET D1 HIGH", "DO", "SET M1 MEASUREI", "DO" },
                     box.Received.Where(c => (c.StartsWith("SET") && !c.Contains("PULLUP")) || c == "DO"));
@@ -138,7 +138,7 @@ namespace DualHVSupply.Tests
                 w.Click("stopToolStripMenuItem");
                 Assert.False(w.Form.Running);
                 Window.Pump(1500);
-                Assert.Single(box.Received.Where(c => c == "DO"));
+                Assert.Single(box.Received, c => c == "DO");
             }
         }
 
@@ -196,8 +196,7 @@ namespace DualHVSupply.Tests
                 w.Click("executeNowToolStripMenuItem");
                 Assert.True(box.Got("SET O2 MEASUREI", "DO"));
 
-                typeof(Control).GetMethod("OnMouseDown", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-                    .Invoke(w.Grid, new object[] { new MouseEventArgs(MouseButtons.Right, 1, 80, 2 * 20 + 5, 0) });
+                w.RightClick(2);
                 w.Click("doNowToolStripMenuItem");
                 Assert.True(box.Got("SET D3 HIGH"));
                 Assert.True(Window.WaitFor(() => w.Controller.DigOut[2] == DOState.DOHigh && w.Controller.HV2 == HVState.HVGround));

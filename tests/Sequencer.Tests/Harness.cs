@@ -68,6 +68,12 @@ namespace DualHVSupply.Tests
             Pump(50);
         }
 
+        // A right mouse button press on a row's Meter 1 cell
+        public void RightClick(int row)
+        {
+            typeof(Control).GetMethod("OnMouseDown", Any).Invoke(Grid, new object[] { new MouseEventArgs(MouseButtons.Right, 1, 80, row * 20 + 5, 0) });
+        }
+
         // A row's cells from the Time column: "1.5|Set V|100|..." with empty cells left out.
         public string Row(int row)
         {

@@ -38,8 +38,8 @@ namespace DualHVSupply.Tests
                 w.Set(1, 3, "Set V");
                 w.Set(1, 4, "100");
                 Assert.True(Window.WaitFor(() => w.Grid.RowsCount == 3));
-                w.Set(2, 1, "Read I");
                 w.Set(2, 0, "1");
+                w.Set(1, 1, "Read I");
                 Assert.Equal("1|Read I", w.Row(1));
                 Assert.Equal("3|Set V|100", w.Row(2));
                 Assert.True(Window.WaitFor(() => w.Grid.RowsCount == 4));
@@ -167,8 +167,7 @@ namespace DualHVSupply.Tests
                 w.Click("deleteRowToolStripMenuItem1");
                 Assert.Equal("2|Read I", w.Row(1));
 
-                typeof(Control).GetMethod("OnMouseDown", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-                    .Invoke(w.Grid, new object[] { new MouseEventArgs(MouseButtons.Right, 1, 80, 2 * 20 + 5, 0) });
+                w.RightClick(2);
                 Assert.True(w.Get<ContextMenuStrip>("popupMenu").Visible);
                 w.Click("deleteRowToolStripMenuItem");
                 Assert.Equal(new[] { "2|Read I" }, Enumerable.Range(1, w.Grid.RowsCount - 1).Select(w.Row).Where(r => r != "").ToArray());
