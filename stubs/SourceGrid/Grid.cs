@@ -40,14 +40,10 @@ namespace SourceGrid
 
     public struct CellContext
     {
-        public Grid Grid;
         public Position Position;
-        public Cell Cell;
-        public CellContext(Grid grid, Position position, Cell cell)
+        public CellContext(Position position)
         {
-            Grid = grid;
             Position = position;
-            Cell = cell;
         }
         public Range CellRange { get { return new Range(Position); } }
     }
@@ -185,7 +181,7 @@ namespace SourceGrid
 
         internal CellContext ContextOf(Cell cell)
         {
-            return new CellContext(this, PositionOf(cell), cell);
+            return new CellContext(PositionOf(cell));
         }
 
         internal void LayoutCells()
@@ -271,7 +267,7 @@ namespace SourceGrid
             Position pos;
             if (!HitTest(e.Location, out pos)) return;
             Cell cell = RowCells[pos.Row][pos.Column];
-            cell.RaiseMouseDown(new CellContext(this, pos, cell), e);
+            cell.RaiseMouseDown(new CellContext(pos), e);
             if (e.Button != MouseButtons.Left) return;
             if (pos.Row < FixedRows)
             {
@@ -289,7 +285,7 @@ namespace SourceGrid
             EndEdit(true);
             if (cell.Editor == null || !cell.Editor.EnableEdit || (cell.Editor.EditableMode & EditableMode.Any) == 0) return;
             CancelEventArgs cancel = new CancelEventArgs();
-            cell.RaiseEditStarting(new CellContext(this, pos, cell), cancel);
+            cell.RaiseEditStarting(new CellContext(pos), cancel);
             if (cancel.Cancel) return;
             EditingCell = cell;
             EditingControl = cell.Editor.CreateControl(cell.Value);
