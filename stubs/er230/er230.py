@@ -7,6 +7,8 @@ command line it gets as "< LINE". Its console takes what a person does at the bo
   arm | disarm          the front-panel switch (both boxes)
   trigger high | low    the trigger input (both boxes)
   fault TEXT            the next INFO answers "** TEXT"
+A command the box refuses is answered with its echo and prompt only; like a fault, its
+error comes first in the next INFO answer, one pending error at a time.
 Run: python3 er230.py [PORT] [--slave]
 """
 import os
@@ -168,6 +170,8 @@ def main():
                     line = line.decode(errors="replace").strip("\r")
                     print("< " + line, flush=True)
                     answer = box.command(line)
+                    if answer[:1] and answer[0].startswith("** "):
+                        fault, answer = answer[0][3:], []
                     if line.strip().upper() == "INFO" and fault:
                         answer.insert(0, "** " + fault)
                         fault = None

@@ -16,34 +16,44 @@ namespace DualHVSupply.Tests
         [Fact]
         public void PreferencesChooseAmongTwoBoxesAndReachTheBox()
         {
-            using (new Box())
-            using (Box second = new Box("/dev/ttyUSB1"))
+            using (Box first = new Box(slave: true))
             using (Window w = new Window())
             {
-                string[] offered = null;
-                w.Answer = f =>
+                // Online with a box that has a slave, then switch to a box without one
+                w.Online(first);
+                w.Click("disconnectToolStripMenuItem");
+                using (Box second = new Box("/dev/ttyUSB1"))
+                using (w)   // the port closes before this box goes
                 {
-                    ComboBox ports = Find<ComboBox>(f, "cbSerialPort");
-                    offered = ports.Items.Cast<string>().ToArray();
-                    ports.SelectedItem = "/dev/ttyUSB1 : ER230-0043";
-                    Find<RadioButton>(f, "rbTTL").Checked = true;
-                    Find<CheckBox>(f, "cbLights").Checked = false;
-                    Find<Button>(f, "bnOK").PerformClick();
-                    return DialogResult.None;
-                };
-                w.Click("preferencesToolStripMenuItem");
-                Assert.True(Window.WaitFor(() => w.Form.Text.EndsWith("- /dev/ttyUSB1")));
-                Assert.Contains("/dev/ttyUSB0 : ER230-0042", offered);
+                    string[] offered = null;
+                    w.Answer = f =>
+                    {
+                        ComboBox ports = Find<ComboBox>(f, "cbSerialPort");
+                        offered = ports.Items.Cast<string>().ToArray();
+                        ports.SelectedItem = "/dev/ttyUSB1 : ER230-0043";
+                        Find<RadioButton>(f, "rbTTL").Checked = true;
+                        Find<CheckBox>(f, "cbLights").Checked = false;
+                        Find<Button>(f, "bnOK").PerformClick();
+                        return DialogResult.None;
+                    };
+                    w.Click("preferencesToolStripMenuItem");
+                    Assert.True(Window.WaitFor(() => w.Form.Text.EndsWith("- /dev/ttyUSB1")));
+                    w.Answer = f => DialogResult.OK;
+                    Assert.Contains("/dev/ttyUSB0 : ER230-0042", offered);
 
-                HVOptions saved = HVOptions.CreateFromFile(HVOptions.SettingsFile());
-                Assert.Equal("/dev/ttyUSB1", saved.LastPortName);
-                Assert.Equal("ER230-0043", saved.LastDeviceWhat);
-                Assert.True(saved.TTL);
-                Assert.False(saved.Lights);
+                    HVOptions saved = HVOptions.CreateFromFile(HVOptions.SettingsFile());
+                    Assert.Equal("/dev/ttyUSB1", saved.LastPortName);
+                    Assert.Equal("ER230-0043", saved.LastDeviceWhat);
+                    Assert.True(saved.TTL);
+                    Assert.False(saved.Lights);
 
-                w.Online(second);
-                Assert.True(second.Got("SET PULLUP ON", "LIGHTS OFF"));
-                Assert.True(Window.WaitFor(() => w.Controller.DOPullup && !w.Controller.LightsOn));
+                    w.Online(second);
+                    Assert.True(second.Got("SET PULLUP ON", "LIGHTS OFF"));
+                    Assert.True(Window.WaitFor(() => w.Controller.DOPullup && !w.Controller.LightsOn));
+                    // The first box's slave is not kept: the second box is polled and reports none
+                    Assert.True(Window.WaitFor(() => !w.Controller.HasSlave && second.Received.Count(c => c == "INFO") > 2));
+                    Assert.InRange(w.Dialogs.Count(d => d == "** No slave attached"), 1, 2);
+                }
             }
         }
 
