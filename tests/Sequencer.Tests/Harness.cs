@@ -83,7 +83,9 @@ namespace DualHVSupply.Tests
 
         public void Online(Box box)
         {
+            int disarms = box.Received.Count(c => c == "DISARM");
             Click("connectToolStripMenuItem");
+            Assert.True(WaitFor(() => box.Received.Count(c => c == "DISARM") > disarms));   // arm after the reset
             box.Say("arm");
             Assert.True(WaitFor(() => Controller.InterlocksOK && (!box.HasSlave || Controller.HasSlave)));
         }

@@ -562,6 +562,7 @@ namespace DualHVSupply
 					return;
 				}
 				
+				this.ReadyForCommand = false;
 				try {
 					string cmd = OutQueue[0];
 					Port.WriteLine(cmd);
@@ -579,7 +580,6 @@ namespace DualHVSupply
 				}
 				
 				LastSend = DateTime.Now;
-				this.ReadyForCommand = false;
 				OutQueue.RemoveAt(0);
 			}
 		}
