@@ -93,6 +93,7 @@ namespace DualHVSupply.Tests
                 w.Online(box);
                 w.Click("runToolStripMenuItem");
                 Assert.True(w.Form.Running);
+                w.Click("executeNowToolStripMenuItem");     // refused while the program runs
                 Assert.True(Window.WaitFor(() => w.Grid.Selection.GetSelectionRegion().GetRowsIndex().SequenceEqual(new[] { 2 })));
                 Assert.True(Find<Label>(w.Monitor(0), "txtRunTime").Visible);
                 Assert.True(Window.WaitFor(() => !w.Form.Running && box.Received.Count(c => c == "DO") == 2));
@@ -144,9 +145,13 @@ namespace DualHVSupply.Tests
                 Assert.True(box.Got("SET M1 MEASUREV", "DO"));
                 Assert.True(Window.WaitFor(() => !w.Form.Running));
 
+                w.Set(1, 0, "20");
                 w.Click("runToolStripMenuItem");
                 w.Click("stopToolStripMenuItem");
                 Assert.False(w.Form.Running);
+                w.Click("runToolStripMenuItem");    // again at once: the stopped run has let go
+                Assert.True(w.Form.Running);
+                w.Click("stopToolStripMenuItem");
                 Window.Pump(1500);
                 Assert.Single(box.Received, c => c == "DO");
             }

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -27,6 +28,28 @@ namespace DualHVSupply.Tests
                 Assert.True(w.Monitor(0).Visible);
                 Assert.NotNull(w.Monitor(1));
             }
+
+            // A registry without the device list still gives a port to use
+            string empty = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+            string registry = Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH");
+            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", empty);
+            AppDomain noDevices = AppDomain.CreateDomain("NoDevices", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                noDevices.DoCallBack(ChoosePort);
+                Assert.False(string.IsNullOrEmpty((string)noDevices.GetData("port")));
+            }
+            finally
+            {
+                AppDomain.Unload(noDevices);
+                Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", registry);
+                Directory.Delete(empty, true);
+            }
+        }
+
+        static void ChoosePort()
+        {
+            AppDomain.CurrentDomain.SetData("port", new HVOptions().SerialPortToUse);
         }
 
         [Fact]

@@ -23,22 +23,22 @@ public class ComDB
 	#region Win32 functions we want to wrap
 	// Open a connection to the ComDB
     [DllImport("msports.dll")]
-    public static extern int ComDBOpen(out int PHComDB);
+    public static extern int ComDBOpen(out IntPtr PHComDB);
 
     // Release a port so that it can be used by applications
     [DllImport("msports.dll")]
-    public static extern int ComDBReleasePort(int PHComDB, int ComNumber);
+    public static extern int ComDBReleasePort(IntPtr PHComDB, int ComNumber);
 
     // Close the connection to the DB
     [DllImport("msports.dll")]
-    public static extern int ComDBClose(int PHComDB);
+    public static extern int ComDBClose(IntPtr PHComDB);
 
     // Enumerate the current state of the ports currently known to the DB
     // If NumPorts does not have enough entries to report all the ports known 
     // the returned value is ERROR_INSUFFICIENT_BUFFER
     [DllImport("msports.dll")]
     public static extern int ComDBGetCurrentPortUsage(
-        int PHComDB,
+        IntPtr PHComDB,
         byte[] buffer,
         int BufferSize,
         uint ReportType,
@@ -99,6 +99,19 @@ public class DeviceList: List<FoundDevice>
 	
 }
 
+	// Opens a subkey to read: null where it has gone, or may not be read
+	static RegistryKey OpenToRead(RegistryKey parent, string name)
+	{
+		try
+		{
+			return parent.OpenSubKey(name);
+		}
+		catch (System.Security.SecurityException)
+		{
+			return null;
+		}
+	}
+
 	/// <summary>
 	/// Searches the registry device enumeration for devices.
 	/// Set serialOnly to report only serial (SerEnum style) devices.
@@ -114,17 +127,23 @@ public class DeviceList: List<FoundDevice>
 				
 				foreach(string deevdup in rkEnum.GetSubKeyNames())
 				{
-	            	RegistryKey rkDEEV = rkEnum.OpenSubKey(deevdup);
+	            	RegistryKey rkDEEV = OpenToRead(rkEnum, deevdup);
+	            	if (rkDEEV == null)
+	            		continue;
                     try
                     {
                         foreach (string sID1 in rkDEEV.GetSubKeyNames())
                         {
-                            RegistryKey rkID1 = rkDEEV.OpenSubKey(sID1);
+                            RegistryKey rkID1 = OpenToRead(rkDEEV, sID1);
+                            if (rkID1 == null)
+                                continue;
                             try
                             {
                                 foreach (string sID2 in rkID1.GetSubKeyNames())
                                 {
-                                    RegistryKey rkID2 = rkID1.OpenSubKey(sID2);
+                                    RegistryKey rkID2 = OpenToRead(rkID1, sID2);
+                                    if (rkID2 == null)
+                                        continue;
                                     try
                                     {
                                         // SerEnum has many moving parts
@@ -146,7 +165,7 @@ public class DeviceList: List<FoundDevice>
                                         else
                                         {
                                             // SerEnum style
-                                            using (RegistryKey key = rkID2.OpenSubKey(@"Device Parameters"))
+                                            using (RegistryKey key = OpenToRead(rkID2, @"Device Parameters"))
                                             {
                                                 rv.Add(new FoundDevice()
                                                 {

@@ -441,7 +441,7 @@ namespace DualHVSupply
 					}
 				}
 			} catch (Exception e) {
-				if (e is FormatException) {
+				if (e is FormatException || e is IndexOutOfRangeException) {
 					Debug.Print("Bad line from HV, caught exception: " + e.Message);
 					// Hey, we tried.
 				} else {
@@ -572,6 +572,7 @@ namespace DualHVSupply
 						MessageBox.Show("Error communicating with ER230 on " + Port.PortName, 
 						                "Sequencer",
 						                MessageBoxButtons.OK, MessageBoxIcon.Warning);
+						Port.Close();	// the line has failed: nothing more can go out on it
 						Disconnect();
 						OutQueue.Clear();
 						return;
@@ -760,7 +761,7 @@ namespace DualHVSupply
 		
 		public string SerialPortToUse {
 			get {
-				ComDB.DeviceList dl = ComDB.FindDevices(true);
+				ComDB.DeviceList dl = ComDB.FindDevices(true) ?? new ComDB.DeviceList();
 				string[] portNames = SerialPort.GetPortNames();
 
 				// Count number of ER230 devices
@@ -783,7 +784,7 @@ namespace DualHVSupply
 				// the portName given, use that, otherwise give up.
 				if (!string.IsNullOrEmpty(LastDeviceWhat) && dl != null) {
 					foreach (ComDB.FoundDevice d in dl) {	// Use the PortName
-						if (d.eDAQWhat == LastDeviceWhat && Array.IndexOf(portNames, LastPortName) != -1) {
+						if (d.eDAQWhat == LastDeviceWhat && Array.IndexOf(portNames, d.PortName) != -1) {
 							LastPortName = d.PortName;
 							return d.PortName;
 						}

@@ -204,11 +204,12 @@ namespace DualHVSupply
 
         private void FillPortList()
         {
-            allaTor.ComDB.DeviceList dl = allaTor.ComDB.FindDevices(true);
+            allaTor.ComDB.DeviceList dl = allaTor.ComDB.FindDevices(true) ?? new allaTor.ComDB.DeviceList();
            string[] portNames = System.IO.Ports.SerialPort.GetPortNames();
            Array.Sort(portNames, (x,y) => CompareCOMNumber(x,y));
+           // Keep the port the user has picked when the list is filled again
+           string selected = cbSerialPort.SelectedIndex == -1 ? TheOptions.SerialPortToUse : cbSerialPort.Text.Split(' ')[0];
            cbSerialPort.Items.Clear();
-           string selected = TheOptions.SerialPortToUse;
             foreach (string pn in portNames)
             {
                 string name = pn;

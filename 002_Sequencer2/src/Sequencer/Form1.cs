@@ -141,7 +141,7 @@ namespace DualHVSupply
             }
             else
             {
-                runToolStripMenuItem.Enabled = OKToRun();
+                runToolStripMenuItem.Enabled = OKToRun() && !RunThread.IsBusy;
                 stopToolStripMenuItem.Enabled = false;
                 pauseToolStripMenuItem.Enabled = false;
             }
@@ -438,7 +438,7 @@ namespace DualHVSupply
             {
                 DateTime t0 = exp.AddSeconds(ps.Time.Value + secondsPaused);                
                 DateTime? wasPausing = null;
-                while (OKToRun())
+                while (OKToRun() && !RunThread.CancellationPending)
                 {
                     if (Pausing)
                     {
@@ -606,8 +606,10 @@ namespace DualHVSupply
         private void preferencesToolStripMenuItem_Click(object sender, EventArgs e)
         {
             FinishAnyEditing();
-            Options opts = new Options(TheOptions, !serialPort1.IsOpen);
-            if (opts.ShowDialog() != DialogResult.OK) return;
+            using (Options opts = new Options(TheOptions, !serialPort1.IsOpen))
+            {
+                if (opts.ShowDialog() != DialogResult.OK) return;
+            }
             TheOptions.SaveToFile(HVOptions.SettingsFile());
             SetupFromOptions();
         }
@@ -793,7 +795,7 @@ namespace DualHVSupply
             for (int col = 0; col < grid1.ColumnsCount; col++)
             {
                 Object o = grid1[row, col].Value;
-                if (o != null || !String.IsNullOrEmpty(o as String))
+                if (o != null && !String.IsNullOrEmpty(o.ToString()))
                 {
                     skip = false;
                     break;
@@ -936,6 +938,7 @@ namespace DualHVSupply
             int r = SelectedRow;
             if (r == -1) return;
             grid1.Rows.Remove(r);
+            SetDirty(true);
         }
 
         private void duplicateRowToolStripMenuItem_Click(object sender, EventArgs e)
@@ -978,7 +981,7 @@ namespace DualHVSupply
         void DoNow()
         {
             int r = SelectedRow;
-            if (r == -1 || !Controller.Connected || !Controller.InterlocksOK) return;
+            if (r == -1 || RunThread.IsBusy || !Controller.Connected || !Controller.InterlocksOK) return;
             ProgramStep ps = GridLine(r);
             if (ps != null)
             {
@@ -996,8 +999,10 @@ namespace DualHVSupply
 
         private void aboutToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            About about = new About();
-            about.ShowDialog();
+            using (About about = new About())
+            {
+                about.ShowDialog();
+            }
         }
 
         private void deleteRowToolStripMenuItem1_Click(object sender, EventArgs e)
