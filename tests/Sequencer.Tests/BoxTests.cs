@@ -167,7 +167,7 @@ namespace DualHVSupply.Tests
                 w.Set(1, 1, "Read V");
                 w.Online(box);
                 w.Click("runToolStripMenuItem");
-                w.Click("uhohToolStripMenuItem");
+                w.Click("disarmToolStripMenuItem");
                 Assert.False(w.Form.Running);
                 Assert.True(box.Got("disarm", "SLAVE DISARM"));
                 Assert.True(Window.WaitFor(() => w.Controller.Interlock == InterlockState.InterlockOpen

@@ -125,16 +125,16 @@ public class DeviceList: List<FoundDevice>
             	if (rkEnum == null)
 					return null;	// should be impossible on win32!
 				
-				foreach(string deevdup in rkEnum.GetSubKeyNames())
+				foreach(string sEnumerator in rkEnum.GetSubKeyNames())
 				{
-	            	RegistryKey rkDEEV = OpenToRead(rkEnum, deevdup);
-	            	if (rkDEEV == null)
+	            	RegistryKey rkEnumerator = OpenToRead(rkEnum, sEnumerator);
+	            	if (rkEnumerator == null)
 	            		continue;
                     try
                     {
-                        foreach (string sID1 in rkDEEV.GetSubKeyNames())
+                        foreach (string sID1 in rkEnumerator.GetSubKeyNames())
                         {
-                            RegistryKey rkID1 = OpenToRead(rkDEEV, sID1);
+                            RegistryKey rkID1 = OpenToRead(rkEnumerator, sID1);
                             if (rkID1 == null)
                                 continue;
                             try
@@ -159,7 +159,7 @@ public class DeviceList: List<FoundDevice>
                                                 Service = rkID2.GetValue("Service") as string ?? "",
                                                 ID1 = sID1,
                                                 ID2 = sID2,
-                                                Path = deevdup + "\\" + sID1 + "\\" + sID2
+                                                Path = sEnumerator + "\\" + sID1 + "\\" + sID2
                                             });
                                         }
                                         else
@@ -174,7 +174,7 @@ public class DeviceList: List<FoundDevice>
                                                     Service = rkID2.GetValue("Service") as string ?? "",
                                                     ID1 = sID1,
                                                     ID2 = sID2,
-                                                    Path = deevdup + "\\" + sID1 + "\\" + sID2,
+                                                    Path = sEnumerator + "\\" + sID1 + "\\" + sID2,
                                                     // Not sure if this is resilient ... could be multiple ... but ive never seen it
                                                     Mfg = rkID2.GetValue("Mfg") as string ?? "",
                                                     DeviceDesc = rkID2.GetValue("DeviceDesc") as string ?? "",
@@ -199,8 +199,8 @@ public class DeviceList: List<FoundDevice>
                     }
                     finally
                     {
-                        if (rkDEEV != null)
-                            rkDEEV.Dispose();
+                        if (rkEnumerator != null)
+                            rkEnumerator.Dispose();
                     }
 					
 				}

@@ -20,7 +20,7 @@ namespace DualHVSupply
         private System.Windows.Forms.ToolStripMenuItem runToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem stopToolStripMenuItem;
         private System.Windows.Forms.ToolStripSeparator toolStripSeparator2;
-        private System.Windows.Forms.ToolStripMenuItem uhohToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem disarmToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem pauseToolStripMenuItem;
         private System.IO.Ports.SerialPort serialPort1;
         private System.Windows.Forms.ToolStripMenuItem connectToolStripMenuItem;
@@ -33,7 +33,7 @@ namespace DualHVSupply
         private System.Windows.Forms.ToolStripMenuItem duplicateRowToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem doNowToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem preferencesToolStripMenuItem;
-        private System.Windows.Forms.ToolStripMenuItem viewToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem editToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem alwaysShowSlaveToolStripMenuItem;
         private System.Windows.Forms.Timer serialTx;
         private System.Windows.Forms.ToolStripMenuItem deleteRowToolStripMenuItem1;
@@ -89,13 +89,13 @@ namespace DualHVSupply
             this.preferencesToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.toolStripSeparator1 = new System.Windows.Forms.ToolStripSeparator();
             this.exitToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-            this.uhohToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.disarmToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.stopToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.pauseToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.runToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.disconnectToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.connectToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-            this.viewToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.editToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.deleteRowToolStripMenuItem1 = new System.Windows.Forms.ToolStripMenuItem();
             this.duplicateRowToolStripMenuItem1 = new System.Windows.Forms.ToolStripMenuItem();
             this.executeNowToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
@@ -164,13 +164,13 @@ namespace DualHVSupply
             // 
             this.menuStrip1.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this.fileToolStripMenuItem,
-            this.uhohToolStripMenuItem,
+            this.disarmToolStripMenuItem,
             this.stopToolStripMenuItem,
             this.pauseToolStripMenuItem,
             this.runToolStripMenuItem,
             this.disconnectToolStripMenuItem,
             this.connectToolStripMenuItem,
-            this.viewToolStripMenuItem,
+            this.editToolStripMenuItem,
             this.helpToolStripMenuItem});
             this.menuStrip1.Location = new System.Drawing.Point(0, 0);
             this.menuStrip1.Name = "menuStrip1";
@@ -252,15 +252,15 @@ namespace DualHVSupply
             this.exitToolStripMenuItem.Text = "E&xit";
             this.exitToolStripMenuItem.Click += new System.EventHandler(this.exitToolStripMenuItem_Click);
             // 
-            // uhohToolStripMenuItem
+            // disarmToolStripMenuItem
             // 
-            this.uhohToolStripMenuItem.Alignment = System.Windows.Forms.ToolStripItemAlignment.Right;
-            this.uhohToolStripMenuItem.Enabled = false;
-            this.uhohToolStripMenuItem.Image = ((System.Drawing.Image)(resources.GetObject("uhohToolStripMenuItem.Image")));
-            this.uhohToolStripMenuItem.Name = "uhohToolStripMenuItem";
-            this.uhohToolStripMenuItem.Size = new System.Drawing.Size(67, 20);
-            this.uhohToolStripMenuItem.Text = "&Disarm";
-            this.uhohToolStripMenuItem.Click += new System.EventHandler(this.uhohToolStripMenuItem_Click);
+            this.disarmToolStripMenuItem.Alignment = System.Windows.Forms.ToolStripItemAlignment.Right;
+            this.disarmToolStripMenuItem.Enabled = false;
+            this.disarmToolStripMenuItem.Image = ((System.Drawing.Image)(resources.GetObject("disarmToolStripMenuItem.Image")));
+            this.disarmToolStripMenuItem.Name = "disarmToolStripMenuItem";
+            this.disarmToolStripMenuItem.Size = new System.Drawing.Size(67, 20);
+            this.disarmToolStripMenuItem.Text = "&Disarm";
+            this.disarmToolStripMenuItem.Click += new System.EventHandler(this.disarmToolStripMenuItem_Click);
             // 
             // stopToolStripMenuItem
             // 
@@ -311,17 +311,17 @@ namespace DualHVSupply
             this.connectToolStripMenuItem.Text = "&Online";
             this.connectToolStripMenuItem.Click += new System.EventHandler(this.connectToolStripMenuItem_Click);
             // 
-            // viewToolStripMenuItem
+            // editToolStripMenuItem
             // 
-            this.viewToolStripMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
+            this.editToolStripMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this.deleteRowToolStripMenuItem1,
             this.duplicateRowToolStripMenuItem1,
             this.executeNowToolStripMenuItem,
             this.toolStripSeparator3,
             this.alwaysShowSlaveToolStripMenuItem});
-            this.viewToolStripMenuItem.Name = "viewToolStripMenuItem";
-            this.viewToolStripMenuItem.Size = new System.Drawing.Size(37, 20);
-            this.viewToolStripMenuItem.Text = "&Edit";
+            this.editToolStripMenuItem.Name = "editToolStripMenuItem";
+            this.editToolStripMenuItem.Size = new System.Drawing.Size(37, 20);
+            this.editToolStripMenuItem.Text = "&Edit";
             // 
             // deleteRowToolStripMenuItem1
             // 

@@ -403,8 +403,8 @@ namespace DualHVSupply
             //default version for time is dt from last two
             grid1[row, 0].AddController(timeChangedEvent);
 
-            int[] controlledByVsGains = { 3, 5, 14, 16 };
-            foreach(int i in controlledByVsGains)
+            int[] hvFuncColumns = { 3, 5, 14, 16 };
+            foreach(int i in hvFuncColumns)
             {
                 grid1[row, i].AddController(hvValueChangedEvent);
             }
@@ -413,8 +413,8 @@ namespace DualHVSupply
                 {
                     double d2 = (double)grid1[row - 2, 0].Value;
                     double d1 = (double)grid1[row - 1, 0].Value;
-                    double dt = d1 + d1 - d2;
-                    grid1[row, 0].Value = Math.Round(dt, 1);
+                    double nextTime = d1 + d1 - d2;
+                    grid1[row, 0].Value = Math.Round(nextTime, 1);
                 }
             }
             return row;
@@ -614,7 +614,7 @@ namespace DualHVSupply
             SetupFromOptions();
         }
 
-        private void uhohToolStripMenuItem_Click(object sender, EventArgs e)
+        private void disarmToolStripMenuItem_Click(object sender, EventArgs e)
         {
             GoSafe();
         }
@@ -634,7 +634,7 @@ namespace DualHVSupply
                 return;
             }
             Controller.Init();
-            this.uhohToolStripMenuItem.Enabled = true;
+            this.disarmToolStripMenuItem.Enabled = true;
             foreach (ImmediateController con in Monitors)
             {
                 con.Enabled = true;
@@ -647,7 +647,7 @@ namespace DualHVSupply
         {
             FinishAnyEditing();
             Controller.Disconnect();
-            this.uhohToolStripMenuItem.Enabled = false;
+            this.disarmToolStripMenuItem.Enabled = false;
             foreach (ImmediateController con in Monitors)
             {
                 con.Enabled = false;
