@@ -782,7 +782,7 @@ namespace DualHVSupply
 
 				// Since it didn't work, maybe the PortName has changed.  If the device is on
 				// the portName given, use that, otherwise give up.
-				if (!string.IsNullOrEmpty(LastDeviceWhat) && dl != null) {
+				if (!string.IsNullOrEmpty(LastDeviceWhat)) {
 					foreach (ComDB.FoundDevice d in dl) {	// Use the PortName
 						if (d.eDAQWhat == LastDeviceWhat && Array.IndexOf(portNames, d.PortName) != -1) {
 							LastPortName = d.PortName;

@@ -210,9 +210,8 @@ namespace DualHVSupply
            // Keep the port the user has picked when the list is filled again
            string selected = cbSerialPort.SelectedIndex == -1 ? TheOptions.SerialPortToUse : cbSerialPort.Text.Split(' ')[0];
            cbSerialPort.Items.Clear();
-            foreach (string pn in portNames)
+            foreach (string name in portNames)
             {
-                string name = pn;
                 if (!cbSerialPort.Items.Contains(name))
                 {
                     allaTor.ComDB.FoundDevice fd = dl.Find(x => x.PortName == name && x.IseDAQDevice);

@@ -764,7 +764,6 @@ namespace DualHVSupply
                     }
                     grid1[row, col + 10].Value = Types.ToString(ds.Special);
                 }
-                row++;
             }
             grid1.Rows.ResumeLayout();
             grid1.ResumeLayout();
